@@ -1,0 +1,213 @@
+using System;
+using System.Net.Sockets;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+
+namespace IxdaLia
+{
+    /// <summary>
+    /// Each operation forwards to _sCamera, _pleoraCamera, or both, whichever is set. With neither
+    /// set, the queries return false and the commands do nothing.
+    /// </summary>
+    public class CameraIPConfig : IDisposable
+    {
+        /// <summary>
+        /// Disposal logic
+        /// </summary>
+        private bool m_disposed;
+        private DeviceInfo _deviceInfo;
+        unsafe private ValvobexPleoraCamera* _pleoraCamera;
+        private BtzModelSCamera _sCamera;
+
+        unsafe public CameraIPConfig()
+        {
+            m_disposed = false;
+            _pleoraCamera = null;
+        }
+
+        private void Destruct()
+        {
+
+            this.Delete(true);
+            System.GC.SuppressFinalize(this);
+        }
+
+        private void FinalizeUnmanaged()
+        {
+            this.Delete(false);
+        }
+
+        /// <summary>
+        /// Explicitly disconnects from camera
+        /// </summary>
+        unsafe public void Disconnect()
+        {
+            // The S camera is disconnected and then disposed. The Pleora camera is disconnected,
+            // destructed, and then deleted. Both fields are nulled, so a repeated call does
+            // nothing.
+            BtzModelSCamera sCamera1 = this._sCamera;
+            if (sCamera1 != null)
+            {
+                sCamera1.Disconnect();
+                IDisposable sCamera2 = this._sCamera;
+                if (sCamera2 != null)
+                {
+                    sCamera2.Dispose();
+                }
+                this._sCamera = null;
+            }
+            ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
+            if (pleoraCamera != null)
+            {
+                Module1.PleoraCameraDisconnect(pleoraCamera);
+                ValvobexPleoraCamera* camera = this._pleoraCamera;
+                if (camera != null)
+                {
+                    Module1.PleoraCameraDestruct(camera);
+                    Module1.delete(camera);
+                }
+                this._pleoraCamera = null;
+            }
+        }
+
+        unsafe public void EnableDhcp()
+        {
+            // If both cameras are set, both are switched to DHCP.
+            BtzModelSCamera sCamera = this._sCamera;
+            if (sCamera != null)
+            {
+                sCamera.EnableDHCP();
+            }
+            ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
+            if (pleoraCamera != null)
+            {
+                Module1.PleoraCameraEnableDhcp(pleoraCamera);
+            }
+        }
+
+        public virtual bool IsSetDhcpSupported
+        {
+            get
+            {
+                // A set S camera is always reported as supporting DHCP, without asking the device.
+                if (this._sCamera != null)
+                {
+                    return true;
+                }
+                unsafe
+                {
+                    ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
+                    if (pleoraCamera != null)
+                    {
+                        return Module1.PleoraCameraIsSetDhcpSupported(pleoraCamera);
+                    }
+                    return false;
+                }
+            }
+        }
+
+        public virtual bool IsDhcpEnabled
+        {
+            get
+            {
+                unsafe
+                {
+                    // When both cameras are set, the S camera's state is returned and the Pleora
+                    // camera is not queried.
+                    BtzModelSCamera sCamera = this._sCamera;
+                    if (sCamera != null)
+                    {
+                        return sCamera.IsDHCPEnabled();
+                    }
+                    ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
+                    if (pleoraCamera != null)
+                    {
+                        return Module1.PleoraCameraIsDhcpEnabled(pleoraCamera);
+                    }
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns device name
+        /// </summary>
+        public virtual string Name
+        {
+            get
+            {
+                // These accessors read _deviceInfo directly and throw if it is null.
+                return this._deviceInfo.Name;
+            }
+        }
+        /// <summary>
+        /// Get current IP
+        /// </summary>
+        public virtual string Ip
+        {
+            get
+            {
+                return this._deviceInfo.IPAddress;
+            }
+        }
+
+        /// <summary>
+        /// Get current subnetmask
+        /// </summary>
+        public virtual string SubnetMask
+        {
+            get
+            {
+                return this._deviceInfo.SubnetMask;
+            }
+        }
+
+        /// <summary>
+        /// Get default gateway
+        /// </summary>
+        public virtual string Gateway
+        {
+            get
+            {
+                return this._deviceInfo.DefaultGateway;
+            }
+        }
+
+        /// <summary>
+        /// Disconnect runs only on the first explicit delete. The finalizer path leaves both
+        /// cameras untouched.
+        /// </summary>
+        private void Delete(bool disposing)
+        {
+            if (!this.m_disposed)
+            {
+                if (disposing)
+                {
+                    this.Disconnect();
+                }
+            }
+            this.m_disposed = true;
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposing)
+            {
+                Delete(false);
+            }
+            else
+            {
+                Delete(true);
+                System.GC.SuppressFinalize(this);
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+    }
+}
