@@ -14,13 +14,61 @@ namespace IxdaLia
             _comm = null;
         }
 
+        /// <summary>
+        /// Opens the resource connection to the camera, known by its MAC address. On
+        /// ConnectionFailed _comm stays, so that SetIPDisconnected can still reach the camera.
+        /// </summary>
+        unsafe public CameraError Connect(DeviceInfo device)
+        {
+            this._comm = (NativeResourceMgr*)Module1.@new(sizeof(NativeResourceMgr));
+            Module1.ResourceMgrConstruct(this._comm);
+            return Module1.ResourceMgrConnect(this._comm, device.MACAddress);
+        }
+
+        unsafe public void Disconnect()
+        {
+            if (this._comm != null)
+            {
+                Module1.ResourceMgrDisconnect(this._comm);
+            }
+        }
+
+        unsafe public bool IsDHCPEnabled()
+        {
+            return Module1.ResourceMgrIsDhcpEnabled(this._comm);
+        }
+
+        unsafe public void EnableDHCP()
+        {
+            Module1.ResourceMgrSetIp(this._comm, null, null, null, true, false);
+        }
+
+        /// <summary>
+        /// Sets a fixed address, mask and gateway (DHCP off); returns whether the camera took them.
+        /// </summary>
+        unsafe public bool SetIP(string ip, string subnetMask, string gateway)
+        {
+            return Module1.ResourceMgrSetIp(this._comm, ip, subnetMask, gateway, false, false);
+        }
+
+        unsafe public bool SetIPDisconnected(string ip, string subnetMask, string gateway, bool useDhcp)
+        {
+            return Module1.ResourceMgrSetIp(this._comm, ip, subnetMask, gateway, useDhcp, true);
+        }
+
         private void IPRefresh()
         {
         }
 
 
-        protected virtual void Dispose(bool disposing)
+        unsafe protected virtual void Dispose(bool disposing)
         {
+            if (this._comm != null)
+            {
+                Module1.ResourceMgrDestruct(this._comm);
+                Module1.delete(this._comm);
+                this._comm = null;
+            }
         }
 
         public void Dispose()

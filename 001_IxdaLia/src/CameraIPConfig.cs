@@ -71,6 +71,75 @@ namespace IxdaLia
             }
         }
 
+        /// <summary>
+        /// Keeps the DeviceInfo, then connects through the camera object that its Model calls
+        /// for. Only ConnectionNoError and ConnectionFailed keep the camera object.
+        /// </summary>
+        unsafe public CameraError Connect(DeviceInfo deviceInfo)
+        {
+            this._deviceInfo = deviceInfo;
+            CameraError result;
+            switch (deviceInfo.Model)
+            {
+                case CameraModel.MODEL_A320S:
+                case CameraModel.MODEL_Ax8:
+                    this._sCamera = new BtzModelSCamera();
+                    result = this._sCamera.Connect(deviceInfo);
+                    break;
+                case CameraModel.MODEL_A320G:
+                case CameraModel.MODEL_GCAM:
+                    this._pleoraCamera = (ValvobexPleoraCamera*)Module1.@new(sizeof(ValvobexPleoraCamera));
+                    Module1.PleoraCameraConstruct(this._pleoraCamera);
+                    result = Module1.PleoraCameraConnect(this._pleoraCamera, deviceInfo.MACAddress);
+                    break;
+                default:
+                    return CameraError.CameraUnknown;
+            }
+            if (result != CameraError.ConnectionNoError && result != CameraError.ConnectionFailed)
+            {
+                this.Disconnect();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Sets a fixed address, mask and gateway (DHCP off) over the connection; returns whether
+        /// the camera took them.
+        /// </summary>
+        unsafe public bool SetIp(string ip, string subnetMask, string gateway)
+        {
+            BtzModelSCamera sCamera = this._sCamera;
+            if (sCamera != null)
+            {
+                return sCamera.SetIP(ip, subnetMask, gateway);
+            }
+            ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
+            if (pleoraCamera != null)
+            {
+                return Module1.PleoraCameraSetIp(pleoraCamera, ip, subnetMask, gateway);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Forces the address, or DHCP, onto the camera by its MAC address without a connection,
+        /// through the camera object that the model calls for; false for an unknown model.
+        /// </summary>
+        unsafe public bool SetIpDisconnected(string ip, string subnetMask, string gateway, bool useDhcp, CameraModel model)
+        {
+            switch (model)
+            {
+                case CameraModel.MODEL_A320S:
+                case CameraModel.MODEL_Ax8:
+                    return this._sCamera != null && this._sCamera.SetIPDisconnected(ip, subnetMask, gateway, useDhcp);
+                case CameraModel.MODEL_A320G:
+                case CameraModel.MODEL_GCAM:
+                    return this._pleoraCamera != null && Module1.PleoraCameraSetIpDisconnected(this._pleoraCamera, ip, subnetMask, gateway, useDhcp);
+                default:
+                    return false;
+            }
+        }
+
         unsafe public void EnableDhcp()
         {
             // If both cameras are set, both are switched to DHCP.

@@ -36,8 +36,8 @@ namespace VALVOBEX.AppSW.IPConfig.Forms
             // caller.
             DialogResult = DialogResult.Cancel;
             _ipInfo = ipInfo;
-            // Stays Unknown until the receive worker has finished connecting.
-            _cameraConnected = CameraError.Unknown;
+            // Stays ConnectionFailed until the receive worker has finished connecting.
+            _cameraConnected = CameraError.ConnectionFailed;
             InitializeComponent();
             // Must follow InitializeComponent, because the workers are created there.
             InitBgWorkers();
@@ -87,7 +87,7 @@ namespace VALVOBEX.AppSW.IPConfig.Forms
             try
             {
                  bool ipChangeSucceeded = false;
-                 if (_cameraConnected == CameraError.OK)
+                 if (_cameraConnected == CameraError.ConnectionNoError)
                  {
                     if (rdoAutomaticIP.Checked)
                     {
@@ -150,31 +150,34 @@ namespace VALVOBEX.AppSW.IPConfig.Forms
             }
             catch (Exception)
             {
-                _cameraConnected = CameraError.Unknown;
+                _cameraConnected = CameraError.ConnectionFailed;
             }
         }
 
         private void bgWorkerReceive_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Only the three named errors block the dialog. Any other result, including Unknown
+            //Stop current operation
+            SetWorkingState(false);
+
+            // Only the three named errors block the dialog. Any other result, such as ConnectionFailed
             // from a failed connect, falls through to the disconnected path below.
-            if (_cameraConnected == CameraError.OK)
+            if (_cameraConnected == CameraError.ConnectionNoError)
             {
                 // A working connection always allows switching to automatic addressing.
                 _enableDHCP = true;
                 GetCameraInfo();
             }
-            else if (_cameraConnected == CameraError.InUseUnknown)
+            else if (_cameraConnected == CameraError.CameraLocked)
             {
                 ShowUserMessage("Camera is in use by unknown");
                 SetConnectionErrorState();
             }
-            else if (_cameraConnected == CameraError.NotFound)
+            else if (_cameraConnected == CameraError.CameraNotFound)
             {
                 ShowUserMessage("Camera not found");
                 SetConnectionErrorState();
             }
-            else if (_cameraConnected == CameraError.UnknownCameraModel)
+            else if (_cameraConnected == CameraError.CameraUnknown)
             {
                 ShowUserMessage("Unknown camera model");
                 SetConnectionErrorState();
@@ -186,9 +189,6 @@ namespace VALVOBEX.AppSW.IPConfig.Forms
                 _enableDHCP = _ipConfig.IsSetDhcpSupported;
                 GetCameraInfoDisconnected();
             }
-
-            //Stop current operation
-            SetWorkingState(false);
         }
 
         private void btnOK_Click(object sender, EventArgs e)
