@@ -49,8 +49,9 @@ namespace IxdaLia
         }
         protected void raise_DeviceLost(object value0, DeviceEventArgs value1)
         {
-            if (DeviceLostEvent != null)
-                DeviceLostEvent(value0, value1);
+            EventHandler<DeviceEventArgs> handler = DeviceLostEvent;
+            if (handler != null)
+                handler(value0, value1);
         }
         public event EventHandler<DeviceUpdatedEventArgs> DeviceUpdated
         {
@@ -153,11 +154,12 @@ namespace IxdaLia
 
         private void OnDeviceFound(Device device)
         {
-            if (DeviceFoundEvent != null)
+            EventHandler<DeviceEventArgs> handler = DeviceFoundEvent;
+            if (handler != null)
             {
                 DeviceEventArgs args = new DeviceEventArgs();
                 args.Device = device;
-                DeviceFoundEvent(this, args);
+                handler(this, args);
             }
         }
 
@@ -197,11 +199,12 @@ namespace IxdaLia
             update = this.AddDevice(device);
             if (update)
             {
-                if (DeviceUpdatedEvent != null)
+                EventHandler<DeviceUpdatedEventArgs> handler = DeviceUpdatedEvent;
+                if (handler != null)
                 {
                     DeviceUpdatedEventArgs args = new DeviceUpdatedEventArgs();
                     args.Device = device;
-                    DeviceUpdatedEvent(this, args);
+                    handler(this, args);
                 }
             }
         }
