@@ -20,27 +20,27 @@ namespace IxdaLia
         /// </summary>
         unsafe public CameraError Connect(DeviceInfo device)
         {
-            this._comm = (NativeResourceMgr*)Module1.@new(sizeof(NativeResourceMgr));
-            Module1.ResourceMgrConstruct(this._comm);
-            return Module1.ResourceMgrConnect(this._comm, device.MACAddress);
+            this._comm = (NativeResourceMgr*)NativeMethods.@new(sizeof(NativeResourceMgr));
+            NativeMethods.ResourceMgrConstruct(this._comm);
+            return NativeMethods.ResourceMgrConnect(this._comm, device.MACAddress);
         }
 
         unsafe public void Disconnect()
         {
             if (this._comm != null)
             {
-                Module1.ResourceMgrDisconnect(this._comm);
+                NativeMethods.ResourceMgrDisconnect(this._comm);
             }
         }
 
         unsafe public bool IsDHCPEnabled()
         {
-            return Module1.ResourceMgrIsDhcpEnabled(this._comm);
+            return NativeMethods.ResourceMgrIsDhcpEnabled(this._comm);
         }
 
         unsafe public void EnableDHCP()
         {
-            Module1.ResourceMgrSetIp(this._comm, null, null, null, true, false);
+            NativeMethods.ResourceMgrSetIp(this._comm, null, null, null, true, false);
         }
 
         /// <summary>
@@ -48,12 +48,12 @@ namespace IxdaLia
         /// </summary>
         unsafe public bool SetIP(string ip, string subnetMask, string gateway)
         {
-            return Module1.ResourceMgrSetIp(this._comm, ip, subnetMask, gateway, false, false);
+            return NativeMethods.ResourceMgrSetIp(this._comm, ip, subnetMask, gateway, false, false);
         }
 
         unsafe public bool SetIPDisconnected(string ip, string subnetMask, string gateway, bool useDhcp)
         {
-            return Module1.ResourceMgrSetIp(this._comm, ip, subnetMask, gateway, useDhcp, true);
+            return NativeMethods.ResourceMgrSetIp(this._comm, ip, subnetMask, gateway, useDhcp, true);
         }
 
         private void IPRefresh()
@@ -65,8 +65,8 @@ namespace IxdaLia
         {
             if (this._comm != null)
             {
-                Module1.ResourceMgrDestruct(this._comm);
-                Module1.delete(this._comm);
+                NativeMethods.ResourceMgrDestruct(this._comm);
+                NativeMethods.delete(this._comm);
                 this._comm = null;
             }
         }

@@ -60,12 +60,12 @@ namespace IxdaLia
             ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
             if (pleoraCamera != null)
             {
-                Module1.PleoraCameraDisconnect(pleoraCamera);
+                NativeMethods.PleoraCameraDisconnect(pleoraCamera);
                 ValvobexPleoraCamera* camera = this._pleoraCamera;
                 if (camera != null)
                 {
-                    Module1.PleoraCameraDestruct(camera);
-                    Module1.delete(camera);
+                    NativeMethods.PleoraCameraDestruct(camera);
+                    NativeMethods.delete(camera);
                 }
                 this._pleoraCamera = null;
             }
@@ -88,9 +88,9 @@ namespace IxdaLia
                     break;
                 case CameraModel.MODEL_A320G:
                 case CameraModel.MODEL_GCAM:
-                    this._pleoraCamera = (ValvobexPleoraCamera*)Module1.@new(sizeof(ValvobexPleoraCamera));
-                    Module1.PleoraCameraConstruct(this._pleoraCamera);
-                    result = Module1.PleoraCameraConnect(this._pleoraCamera, deviceInfo.MACAddress);
+                    this._pleoraCamera = (ValvobexPleoraCamera*)NativeMethods.@new(sizeof(ValvobexPleoraCamera));
+                    NativeMethods.PleoraCameraConstruct(this._pleoraCamera);
+                    result = NativeMethods.PleoraCameraConnect(this._pleoraCamera, deviceInfo.MACAddress);
                     break;
                 default:
                     return CameraError.CameraUnknown;
@@ -116,7 +116,7 @@ namespace IxdaLia
             ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
             if (pleoraCamera != null)
             {
-                return Module1.PleoraCameraSetIp(pleoraCamera, ip, subnetMask, gateway);
+                return NativeMethods.PleoraCameraSetIp(pleoraCamera, ip, subnetMask, gateway);
             }
             return false;
         }
@@ -134,7 +134,7 @@ namespace IxdaLia
                     return this._sCamera != null && this._sCamera.SetIPDisconnected(ip, subnetMask, gateway, useDhcp);
                 case CameraModel.MODEL_A320G:
                 case CameraModel.MODEL_GCAM:
-                    return this._pleoraCamera != null && Module1.PleoraCameraSetIpDisconnected(this._pleoraCamera, ip, subnetMask, gateway, useDhcp);
+                    return this._pleoraCamera != null && NativeMethods.PleoraCameraSetIpDisconnected(this._pleoraCamera, ip, subnetMask, gateway, useDhcp);
                 default:
                     return false;
             }
@@ -151,7 +151,7 @@ namespace IxdaLia
             ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
             if (pleoraCamera != null)
             {
-                Module1.PleoraCameraEnableDhcp(pleoraCamera);
+                NativeMethods.PleoraCameraEnableDhcp(pleoraCamera);
             }
         }
 
@@ -169,7 +169,7 @@ namespace IxdaLia
                     ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
                     if (pleoraCamera != null)
                     {
-                        return Module1.PleoraCameraIsSetDhcpSupported(pleoraCamera);
+                        return NativeMethods.PleoraCameraIsSetDhcpSupported(pleoraCamera);
                     }
                     return false;
                 }
@@ -192,7 +192,7 @@ namespace IxdaLia
                     ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
                     if (pleoraCamera != null)
                     {
-                        return Module1.PleoraCameraIsDhcpEnabled(pleoraCamera);
+                        return NativeMethods.PleoraCameraIsDhcpEnabled(pleoraCamera);
                     }
                     return false;
                 }

@@ -277,9 +277,9 @@ namespace IxdaLia
             CBonjourScanner* sp = this.m_bonjourScanner;
             if (sp != null)
             {
-                Module1.StopBonjourScanner(sp);
-                Module1.SetBonjourDeviceReplyHandler(this.m_bonjourScanner, null);
-                Module1.SetBonjourResolveReplyHandler(this.m_bonjourScanner, null);
+                NativeMethods.StopBonjourScanner(sp);
+                NativeMethods.SetBonjourDeviceReplyHandler(this.m_bonjourScanner, null);
+                NativeMethods.SetBonjourResolveReplyHandler(this.m_bonjourScanner, null);
 
                 if (this.m_refHandleBonjourResolveReply.IsAllocated)
                 {
@@ -331,7 +331,7 @@ namespace IxdaLia
                 if (pInfo->isAdd != 0)
                 {
                     this.OnDeviceFound(d);
-                    Module1.AddBonjourDeviceReply(m_bonjourScanner, pInfo);
+                    NativeMethods.AddBonjourDeviceReply(m_bonjourScanner, pInfo);
                 }
                 else
                     this.OnDeviceLost(d);

@@ -31,18 +31,18 @@ namespace IxdaLia
         /// </summary>
         unsafe public void Start()
         {
-            this.m_bonjourScanner = (CBonjourScanner*)Module1.@new(sizeof(CBonjourScanner));
-            Module1.BonjourScannerConstruct(this.m_bonjourScanner);
+            this.m_bonjourScanner = (CBonjourScanner*)NativeMethods.@new(sizeof(CBonjourScanner));
+            NativeMethods.BonjourScannerConstruct(this.m_bonjourScanner);
 
             this.m_handlerBonjourDeviceReply = new NativeHandlerBonjourDeviceReply(this.BonjourHandlerDeviceReply);
             this.m_refHandleBonjourDeviceReply = GCHandle.Alloc(this.m_handlerBonjourDeviceReply);
             this.m_handlerBonjourResolveReply = new NativeHandlerBonjourResolveReply(this.BonjourHandlerResolveReply);
             this.m_refHandleBonjourResolveReply = GCHandle.Alloc(this.m_handlerBonjourResolveReply);
-            Module1.SetBonjourDeviceReplyHandler(this.m_bonjourScanner,
+            NativeMethods.SetBonjourDeviceReplyHandler(this.m_bonjourScanner,
                 (void*)Marshal.GetFunctionPointerForDelegate(this.m_handlerBonjourDeviceReply));
-            Module1.SetBonjourResolveReplyHandler(this.m_bonjourScanner,
+            NativeMethods.SetBonjourResolveReplyHandler(this.m_bonjourScanner,
                 (void*)Marshal.GetFunctionPointerForDelegate(this.m_handlerBonjourResolveReply));
-            Module1.StartBonjourScanner(this.m_bonjourScanner);
+            NativeMethods.StartBonjourScanner(this.m_bonjourScanner);
 
             this.StartBonjourScanningThread();
             this.StartScanPleoraDevicesThread();
@@ -60,8 +60,8 @@ namespace IxdaLia
             this.UnRegisterHandler();
             if (this.m_bonjourScanner != null)
             {
-                Module1.BonjourScannerDestruct(this.m_bonjourScanner);
-                Module1.delete(this.m_bonjourScanner);
+                NativeMethods.BonjourScannerDestruct(this.m_bonjourScanner);
+                NativeMethods.delete(this.m_bonjourScanner);
                 this.m_bonjourScanner = null;
             }
         }
@@ -70,7 +70,7 @@ namespace IxdaLia
         {
             while (!this.m_CloseBonjourScanThread)
             {
-                Module1.ProcessBonjourScanner(this.m_bonjourScanner);
+                NativeMethods.ProcessBonjourScanner(this.m_bonjourScanner);
                 for (int waited = 0; waited < ScanIntervalMilliseconds && !this.m_CloseBonjourScanThread; waited += 50)
                 {
                     Thread.Sleep(50);
@@ -83,7 +83,7 @@ namespace IxdaLia
             NativeDeviceInfo* devices = stackalloc NativeDeviceInfo[MaxPleoraDevices];
             do
             {
-                int count = Module1.FindPleoraDevices(devices, MaxPleoraDevices);
+                int count = NativeMethods.FindPleoraDevices(devices, MaxPleoraDevices);
                 for (int i = 0; i < count; i += 1)
                 {
                     this.OnDeviceUpdated(this.BonjourDeviceInfoToDeviceInfo(devices + i));

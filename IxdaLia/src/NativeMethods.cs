@@ -11,7 +11,7 @@ namespace IxdaLia
     /// the first argument. Bonjour, the Pleora SDK and the cameras are reached through the
     /// stand-in in stubs/ (CameraNetwork).
     /// </summary>
-    internal static unsafe class Module1
+    internal static unsafe class NativeMethods
     {
         private const string BonjourCameras = "bonjour";
         private const string GigEVisionCameras = "gige";
