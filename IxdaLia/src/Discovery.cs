@@ -29,10 +29,10 @@ namespace IxdaLia
         /// <summary>
         /// Does nothing when no handler is attached.
         /// </summary>
-        protected void raise_DeviceFound(object value0, DeviceEventArgs value1)
+        protected void raise_DeviceFound(object sender, DeviceEventArgs e)
         {
             if (DeviceFoundEvent != null)
-                DeviceFoundEvent(value0, value1);
+                DeviceFoundEvent(sender, e);
         }
         public event EventHandler<DeviceEventArgs> DeviceLost
         {
@@ -47,11 +47,11 @@ namespace IxdaLia
                 DeviceLostEvent = (EventHandler<DeviceEventArgs>)System.Delegate.Remove(DeviceLostEvent, value);
             }
         }
-        protected void raise_DeviceLost(object value0, DeviceEventArgs value1)
+        protected void raise_DeviceLost(object sender, DeviceEventArgs e)
         {
             EventHandler<DeviceEventArgs> handler = DeviceLostEvent;
             if (handler != null)
-                handler(value0, value1);
+                handler(sender, e);
         }
         public event EventHandler<DeviceUpdatedEventArgs> DeviceUpdated
         {
@@ -70,10 +70,10 @@ namespace IxdaLia
 
         private EventHandler<DeviceUpdatedEventArgs> DeviceUpdatedEvent;
 
-        protected void raise_DeviceUpdated(object value0, DeviceUpdatedEventArgs value1)
+        protected void raise_DeviceUpdated(object sender, DeviceUpdatedEventArgs e)
         {
             if (DeviceUpdatedEvent != null)
-                DeviceUpdatedEvent(value0, value1);
+                DeviceUpdatedEvent(sender, e);
         }
 
         private bool m_disposed;
@@ -195,9 +195,7 @@ namespace IxdaLia
         /// </summary>
         private void OnDeviceUpdated(DeviceInfo device)
         {
-            bool update;
-            update = this.AddDevice(device);
-            if (update)
+            if (this.AddDevice(device))
             {
                 EventHandler<DeviceUpdatedEventArgs> handler = DeviceUpdatedEvent;
                 if (handler != null)
@@ -274,10 +272,9 @@ namespace IxdaLia
         /// </summary>
         unsafe private void UnRegisterHandler()
         {
-            CBonjourScanner* sp = this.m_bonjourScanner;
-            if (sp != null)
+            if (this.m_bonjourScanner != null)
             {
-                NativeMethods.StopBonjourScanner(sp);
+                NativeMethods.StopBonjourScanner(this.m_bonjourScanner);
                 NativeMethods.SetBonjourDeviceReplyHandler(this.m_bonjourScanner, null);
                 NativeMethods.SetBonjourResolveReplyHandler(this.m_bonjourScanner, null);
 
@@ -315,11 +312,10 @@ namespace IxdaLia
                 d.MoreComing = pInfo->isMoreComing != 0;
 
                 // convert bonjour name to device
-                sbyte* name = (sbyte*)((byte*)pInfo + 4);
-                // The name is read as a null-terminated string starting 4 bytes into the reply.
-                // When the value 24 bytes in is 16 or more, those bytes instead hold a pointer to
-                // the string.
-                if (*(uint*)((byte*)pInfo + 24) >= 16)
+                sbyte* name = pInfo->name;
+                // The name is read as a null-terminated string in the reply's name field. When
+                // nameCapacity is 16 or more, that field instead holds a pointer to the string.
+                if (pInfo->nameCapacity >= 16)
                 {
                     name = *(sbyte**)name;
                 }
@@ -378,8 +374,7 @@ namespace IxdaLia
             // Cleared before starting, so a true value left from an earlier stop is not still set
             // when the new thread starts.
             this.m_CloseBonjourScanThread = false;
-            Thread newThread = new Thread(new ParameterizedThreadStart(this.BonjourScanThread));
-            this.m_BonjourScanThread = newThread;
+            this.m_BonjourScanThread = new Thread(new ParameterizedThreadStart(this.BonjourScanThread));
             this.m_BonjourScanThread.Priority = ThreadPriority.BelowNormal;
             this.m_BonjourScanThread.Name = "VALVOBEX Bonjour Scanning Thread";
             this.m_BonjourScanThread.Start();
@@ -415,8 +410,7 @@ namespace IxdaLia
             // A fresh unsignaled event is created for each start, replacing the one used by any
             // previous thread.
             this.m_QuitPleoraThread = new AutoResetEvent(false);
-            Thread newThread = new Thread(new ParameterizedThreadStart(this.ScanPleoraDevicesThread));
-            this.m_PleoraThread = newThread;
+            this.m_PleoraThread = new Thread(new ParameterizedThreadStart(this.ScanPleoraDevicesThread));
             this.m_PleoraThread.Name = "VALVOBEX Scan Pleora Devices";
             this.m_PleoraThread.Priority = ThreadPriority.Normal;
             this.m_PleoraThread.Start();
