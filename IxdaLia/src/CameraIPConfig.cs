@@ -46,27 +46,17 @@ namespace IxdaLia
             // The S camera is disconnected and then disposed. The Pleora camera is disconnected,
             // destructed, and then deleted. Both fields are nulled, so a repeated call does
             // nothing.
-            BtzModelSCamera sCamera1 = this._sCamera;
-            if (sCamera1 != null)
+            if (this._sCamera != null)
             {
-                sCamera1.Disconnect();
-                IDisposable sCamera2 = this._sCamera;
-                if (sCamera2 != null)
-                {
-                    sCamera2.Dispose();
-                }
+                this._sCamera.Disconnect();
+                this._sCamera.Dispose();
                 this._sCamera = null;
             }
-            ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
-            if (pleoraCamera != null)
+            if (this._pleoraCamera != null)
             {
-                NativeMethods.PleoraCameraDisconnect(pleoraCamera);
-                ValvobexPleoraCamera* camera = this._pleoraCamera;
-                if (camera != null)
-                {
-                    NativeMethods.PleoraCameraDestruct(camera);
-                    NativeMethods.delete(camera);
-                }
+                NativeMethods.PleoraCameraDisconnect(this._pleoraCamera);
+                NativeMethods.PleoraCameraDestruct(this._pleoraCamera);
+                NativeMethods.delete(this._pleoraCamera);
                 this._pleoraCamera = null;
             }
         }
@@ -108,15 +98,13 @@ namespace IxdaLia
         /// </summary>
         unsafe public bool SetIp(string ip, string subnetMask, string gateway)
         {
-            BtzModelSCamera sCamera = this._sCamera;
-            if (sCamera != null)
+            if (this._sCamera != null)
             {
-                return sCamera.SetIP(ip, subnetMask, gateway);
+                return this._sCamera.SetIP(ip, subnetMask, gateway);
             }
-            ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
-            if (pleoraCamera != null)
+            if (this._pleoraCamera != null)
             {
-                return NativeMethods.PleoraCameraSetIp(pleoraCamera, ip, subnetMask, gateway);
+                return NativeMethods.PleoraCameraSetIp(this._pleoraCamera, ip, subnetMask, gateway);
             }
             return false;
         }
@@ -143,15 +131,13 @@ namespace IxdaLia
         unsafe public void EnableDhcp()
         {
             // If both cameras are set, both are switched to DHCP.
-            BtzModelSCamera sCamera = this._sCamera;
-            if (sCamera != null)
+            if (this._sCamera != null)
             {
-                sCamera.EnableDHCP();
+                this._sCamera.EnableDHCP();
             }
-            ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
-            if (pleoraCamera != null)
+            if (this._pleoraCamera != null)
             {
-                NativeMethods.PleoraCameraEnableDhcp(pleoraCamera);
+                NativeMethods.PleoraCameraEnableDhcp(this._pleoraCamera);
             }
         }
 
@@ -166,10 +152,9 @@ namespace IxdaLia
                 }
                 unsafe
                 {
-                    ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
-                    if (pleoraCamera != null)
+                    if (this._pleoraCamera != null)
                     {
-                        return NativeMethods.PleoraCameraIsSetDhcpSupported(pleoraCamera);
+                        return NativeMethods.PleoraCameraIsSetDhcpSupported(this._pleoraCamera);
                     }
                     return false;
                 }
@@ -184,15 +169,13 @@ namespace IxdaLia
                 {
                     // When both cameras are set, the S camera's state is returned and the Pleora
                     // camera is not queried.
-                    BtzModelSCamera sCamera = this._sCamera;
-                    if (sCamera != null)
+                    if (this._sCamera != null)
                     {
-                        return sCamera.IsDHCPEnabled();
+                        return this._sCamera.IsDHCPEnabled();
                     }
-                    ValvobexPleoraCamera* pleoraCamera = this._pleoraCamera;
-                    if (pleoraCamera != null)
+                    if (this._pleoraCamera != null)
                     {
-                        return NativeMethods.PleoraCameraIsDhcpEnabled(pleoraCamera);
+                        return NativeMethods.PleoraCameraIsDhcpEnabled(this._pleoraCamera);
                     }
                     return false;
                 }
