@@ -19,7 +19,7 @@ namespace VALVOBEX.AppSW.IPConfig.Forms
         private CameraError _cameraConnected;
 
         private static readonly ILog _log =
-            (LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType));
+            LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private CameraIPConfig _ipConfig = new CameraIPConfig();
         private bool _enableDHCP;
 
